@@ -1,0 +1,47 @@
+using System;
+using System.IO.Ports;
+
+namespace MASTER
+{
+    class RS485
+    {
+        private SerialPort port;
+
+        public void SerialPacketSend(MasterPacket mPacket)
+        {
+            // Sends the header, data and two CRC bytes: Length + 6 bytes.
+            this.port.Write(mPacket.Buffer, 0, mPacket.Length + 6);
+        }
+
+        public SlavePacket SerialPacketRead()
+        {
+            SlavePacket sPacket = new SlavePacket();
+
+            ushort rxCrC = 0;
+
+            // Each ReadByte blocks until a byte arrives or the port's read timeout throws; Length
+            // must be read before the data loop so Data is sized.
+            sPacket.Address = (byte)port.ReadByte();
+            sPacket.Alarm = (byte)port.ReadByte();
+            sPacket.Length = (byte)port.ReadByte();
+
+            for (int i = 0; i < sPacket.Length; i++)
+            {
+                sPacket.Buffer[i + 3] = (byte)this.port.ReadByte();
+                sPacket.Data[i] = sPacket.Buffer[i + 3];
+            }
+
+            // CRC arrives high byte first; it is stored but not checked here.
+            rxCrC = (ushort)(this.port.ReadByte() << 8);
+            rxCrC = (ushort)(rxCrC | this.port.ReadByte());
+            sPacket.CRC = rxCrC;
+
+            return sPacket;
+        }
+
+        public RS485(SerialPort sPort)
+        {
+            this.port = sPort;
+        }
+    }
+}
