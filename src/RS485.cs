@@ -3,9 +3,48 @@ using System.IO.Ports;
 
 namespace MASTER
 {
-    class RS485
+    class RS485 : IConnection
     {
         private SerialPort port;
+
+        public string RemoteAddress
+        {
+            get { return port.PortName; }
+            set { port.PortName = value; }
+        }
+
+        public void PacketWrite(byte[] mPacketBuf, int length)
+        {
+            this.port.Write(mPacketBuf, 0, length);
+        }
+
+        public int PacketRead(byte[] sPacketBuf)
+        {
+            SlavePacket sPacket;
+            try
+            {
+                sPacket = SerialPacketRead();
+            }
+            catch (TimeoutException)
+            {
+                return 0;
+            }
+            int length = sPacket.Length + 3;
+            Array.Copy(sPacket.Buffer, sPacketBuf, length);
+            sPacketBuf[length] = (byte)(sPacket.CRC >> 8);
+            sPacketBuf[length + 1] = (byte)sPacket.CRC;
+            return length + 2;
+        }
+
+        public void Open()
+        {
+            this.port.Open();
+        }
+
+        public void Close()
+        {
+            this.port.Close();
+        }
 
         public void SerialPacketSend(MasterPacket mPacket)
         {
