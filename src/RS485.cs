@@ -56,7 +56,7 @@ namespace MASTER
         {
             SlavePacket sPacket = new SlavePacket();
 
-            ushort rxCrC = 0;
+            ushort rxCrc = 0;
 
             // Each ReadByte blocks until a byte arrives or the port's read timeout throws; Length
             // must be read before the data loop so Data is sized.
@@ -71,9 +71,9 @@ namespace MASTER
             }
 
             // CRC arrives high byte first; it is stored but not checked here.
-            rxCrC = (ushort)(this.port.ReadByte() << 8);
-            rxCrC = (ushort)(rxCrC | this.port.ReadByte());
-            sPacket.CRC = rxCrC;
+            rxCrc = (ushort)(this.port.ReadByte() << 8);
+            rxCrc = (ushort)(rxCrc | this.port.ReadByte());
+            sPacket.CRC = rxCrc;
 
             return sPacket;
         }
